@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Xml;
+using System.Xml.Serialization;
 
 namespace UnifiedTools
 {
@@ -77,4 +81,36 @@ namespace UnifiedTools
         IngMarLungModel
     }
     #endregion
+
+    /// <summary>
+    /// The user's folders, from FileLocations.xml beside the program (a List of
+    /// SettingsFileLocation as XmlSerializer writes it); no file means the defaults.
+    /// </summary>
+    public class PathManager : FileLocationManager
+    {
+        public PathManager()
+            : base(ReadFileLocations(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FileLocations.xml")))
+        {
+        }
+
+        private static List<SettingsFileLocation> ReadFileLocations(string file)
+        {
+            if (!File.Exists(file))
+            {
+                return new List<SettingsFileLocation>();
+            }
+            using (XmlReader reader = XmlReader.Create(file))
+            {
+                return (List<SettingsFileLocation>)new XmlSerializer(typeof(List<SettingsFileLocation>)).Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// The location's folder, made when it is missing.
+        /// </summary>
+        public string GetLocationPath(FileLocationEnum location)
+        {
+            return GetPath(location, null, null, -1, true);
+        }
+    }
 }

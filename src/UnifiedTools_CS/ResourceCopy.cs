@@ -121,7 +121,7 @@ namespace UnifiedTools_CS
         /// files are created or updated as a side effect. Failures in one location are swallowed so
         /// the remaining locations still run.
         /// </summary>
-        internal static List<CopyOperation> CopyResources(FileLocationManager folders, Action<string> uiFeedbackAction)
+        public static List<CopyOperation> CopyResources(FileLocationManager folders, Action<string> uiFeedbackAction)
         {
             if (folders == null)
             {

@@ -1,0 +1,9 @@
+namespace InstallationManager
+{
+    public enum InstallationEnum
+    {
+        SimDesigner,
+        InstructorApplication,
+        PatientMonitor
+    }
+}
