@@ -32,6 +32,7 @@ namespace UnifiedTools
             {FileSuffixEnum.WindowLayouts, "*" },
             {FileSuffixEnum.CtgFile, "*" },
             {FileSuffixEnum.SavedSessions, "*.ssx" },
+            {FileSuffixEnum.PatientFiles, "*.pt" },
             {FileSuffixEnum.PatientActionFiles, "*.useraction" },
             {FileSuffixEnum.CsvFile, "*.csv" },
             {FileSuffixEnum.Excel, "*.xls" },
@@ -81,7 +82,6 @@ namespace UnifiedTools
         /// <param name="suffix">the suffices with the corespnding name</param>
         public static string GetSuffices(FileSuffixEnum suffix)
         {
-            // Throws KeyNotFoundException for a suffix kind with no entry in the table.
             return suffices[suffix];
         }
 

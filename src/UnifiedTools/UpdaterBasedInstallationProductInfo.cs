@@ -261,25 +261,13 @@ namespace UnifiedTools {
 				}
 
 				// A random rnd parameter is appended so caches and proxies never serve a stale
-				// file; an existing '?' means it is joined to the query with no '&', e.g. "a?x=1"
-				// becomes "a?x=1rnd=<guid>". An empty URL becomes "?rnd=<guid>".
-				if (!updateVersionURL.Contains("?")) {
-					updateVersionURL = updateVersionURL + "?";
-				}
-				updateVersionURL = updateVersionURL + "rnd=" + Guid.NewGuid().ToString();
-				if (!updateURL.Contains("?")) {
-					updateURL = updateURL + "?";
-				}
-				updateURL = updateURL + "rnd=" + Guid.NewGuid().ToString();
+				// file; an existing query gets it after an '&', e.g. "a?x=1" becomes
+				// "a?x=1&rnd=<guid>". An empty URL becomes "?rnd=<guid>".
+				updateVersionURL = updateVersionURL + (updateVersionURL.Contains("?") ? "&" : "?") + "rnd=" + Guid.NewGuid().ToString();
+				updateURL = updateURL + (updateURL.Contains("?") ? "&" : "?") + "rnd=" + Guid.NewGuid().ToString();
 
-				if (!fullUpdaterVersionURL.Contains("?")) {
-					fullUpdaterVersionURL = fullUpdaterVersionURL + "?";
-				}
-				fullUpdaterVersionURL = fullUpdaterVersionURL + "rnd=" + Guid.NewGuid().ToString();
-				if (!fullUpdaterURL.Contains("?")) {
-					fullUpdaterURL = fullUpdaterURL + "?";
-				}
-				fullUpdaterURL = fullUpdaterURL + "rnd=" + Guid.NewGuid().ToString();
+				fullUpdaterVersionURL = fullUpdaterVersionURL + (fullUpdaterVersionURL.Contains("?") ? "&" : "?") + "rnd=" + Guid.NewGuid().ToString();
+				fullUpdaterURL = fullUpdaterURL + (fullUpdaterURL.Contains("?") ? "&" : "?") + "rnd=" + Guid.NewGuid().ToString();
 
 				var rGroupKey = RegistryAccessor.LocalMachine.OpenSubKey(regMain, RegistryKeyPermissionCheck.ReadSubTree);
 

@@ -305,16 +305,13 @@ namespace UnifiedTools_CS
                 {
                     string fileName = Path.GetFileName(file);
                     string fileTarget = Path.Combine(to, fileName);
-                    // This compares against the source path, not fileTarget.
-                    if (!copyOperations.Any(op => op.Target.Equals(file, StringComparison.CurrentCultureIgnoreCase)))
+                    if (!copyOperations.Any(op => op.Target.Equals(fileTarget, StringComparison.CurrentCultureIgnoreCase)))
                     {
                         // Version and removal files are handled by TryCopyResourceDir, never
                         // copied as resources.
                         if (!fileName.Equals(ResourceVersionFileName, StringComparison.InvariantCultureIgnoreCase) && !fileName.Equals(ResourceRemovalFileName, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            // This name comparison is case-sensitive, unlike the other comparisons
-                            // here.
-                            if (!filesInTarget.Any(tgt => Path.GetFileName(tgt).Equals(fileName)))
+                            if (!filesInTarget.Any(tgt => Path.GetFileName(tgt).Equals(fileName, StringComparison.InvariantCultureIgnoreCase)))
                             {
                                 // New file
                                 if (!allRemovals.Any(item => fileName.EndsWith(item.NameSearch, StringComparison.InvariantCultureIgnoreCase)))
@@ -399,7 +396,7 @@ namespace UnifiedTools_CS
 
         /// <summary>
         /// Conflict and Remove first copy the target to a timestamped backup beside it, such as
-        /// name.ext.2024-01-31_03-15-00 using a 12-hour clock. Conflict then overwrites the target,
+        /// name.ext.2024-01-31_15-15-00 using a 24-hour clock. Conflict then overwrites the target,
         /// and Remove deletes it. Any failure skips the rest of that operation only.
         /// </summary>
         public static void ExecuteCopyOperations(List<CopyOperation> copyOperations)
@@ -410,7 +407,7 @@ namespace UnifiedTools_CS
                 {
                     if (op.Operation == CopyOperation.OperationResult.Conflict || op.Operation == CopyOperation.OperationResult.Remove)
                     {
-                        File.Copy(op.Target, string.Format("{0}.{1:yyyy-MM-dd_hh-mm-ss}", op.Target, DateTime.Now), true);                        
+                        File.Copy(op.Target, string.Format("{0}.{1:yyyy-MM-dd_HH-mm-ss}", op.Target, DateTime.Now), true);                        
                     }
 
                     if (op.Operation == CopyOperation.OperationResult.New || op.Operation == CopyOperation.OperationResult.Conflict)

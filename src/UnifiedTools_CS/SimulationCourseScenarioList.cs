@@ -12,8 +12,7 @@ namespace UnifiedTools_CS
         public List<SimulationCourseScenario> scenarios { get; set; }
         /// <summary>
         /// Sets each scenario's localFilePath to localFolder plus the last path segment of its url,
-        /// for example "a/b/case.zip" gives localFolder\case.zip. A separator at index 0 is not
-        /// stripped, and a null url throws.
+        /// for example "a/b/case.zip" or "/case.zip" gives localFolder\case.zip. A null url throws.
         /// </summary>
         public void GenerateLocalFilename(string localFolder)
         {
@@ -22,11 +21,11 @@ namespace UnifiedTools_CS
                 foreach (SimulationCourseScenario scenario in scenarios)
                 {
                     string name = scenario.url;
-                    if (name.LastIndexOf("/") > 0)
+                    if (name.LastIndexOf("/") >= 0)
                     {
                         name = name.Substring(name.LastIndexOf("/") + 1);
                     }
-                    if (name.LastIndexOf("\\") > 0)
+                    if (name.LastIndexOf("\\") >= 0)
                     {
                         name = name.Substring(name.LastIndexOf("\\") + 1);
                     }

@@ -41,5 +41,17 @@ namespace UnifiedTools.Tests
             Assert.StartsWith("http://h/d/beta/v.txt?rnd=", product.GetUpdateVersionURL(false, AutoUpdateURLHelper.AutoUpdateLocationEnum.Beta));
             Assert.Equal("http://h/d/test/info.htm", product.GetUpdateInformationURL(AutoUpdateURLHelper.AutoUpdateLocationEnum.Beta, "test"));
         }
+
+        [Fact]
+        public void RndJoinsAnExistingQueryWithAnAmpersand()
+        {
+            string folder = TestFolders.New();
+            TestFolders.Write(folder, "Updater.txt", "versionUrl=http://h/v.txt?x=1");
+            UpdaterBasedInstallationProductInfo product = Installed(folder, "1.2.3");
+
+            product.InitializeAutoUpdate();
+
+            Assert.StartsWith("http://h/v.txt?x=1&rnd=", product.GetUpdateVersionURL(false, AutoUpdateURLHelper.AutoUpdateLocationEnum.Release));
+        }
     }
 }

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using Microsoft.Win32;
 using UnifiedTools_CS;
 using Xunit;
 
@@ -7,20 +10,36 @@ namespace UnifiedTools.Tests
 {
     public class ResourceCopyTests
     {
+        private readonly string user = TestFolders.New();
+
+        public ResourceCopyTests()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(@"Software\Zalrevel Medical", false);
+        }
+
+        private static string Source(string key)
+        {
+            string source = TestFolders.New();
+            TestFolders.SetMachineValue(key, "Path", source);
+            return source;
+        }
+
+        private List<CopyOperation> Plan()
+        {
+            return ResourceCopy.CopyResources(new FileLocationManager(new List<SettingsFileLocation> { new SettingsFileLocation(FileLocationEnum.Base, user) }), null);
+        }
+
         [Fact]
         public void CopyResourcesCopiesNewFilesAndBacksUpConflicts()
         {
-            string user = TestFolders.New();
-            string source = TestFolders.New();
+            string source = Source(ResourceCopy.ResourceSimDesignerKey);
             TestFolders.Write(user, @"HandlerFiles/changed.hnx", "old");
             TestFolders.Write(user, @"HandlerFiles/same.hnx", "same");
             TestFolders.Write(source, @"Resources/Handler files/changed.hnx", "new");
             TestFolders.Write(source, @"Resources/Handler files/same.hnx", "same");
             TestFolders.Write(source, @"Resources/Handler files/added.hnx", "added");
-            TestFolders.SetMachineValue(ResourceCopy.ResourceSimDesignerKey, "Path", source);
-            FileLocationManager folders = new FileLocationManager(new List<SettingsFileLocation> { new SettingsFileLocation(FileLocationEnum.Base, user) });
 
-            List<CopyOperation> operations = ResourceCopy.CopyResources(folders, null);
+            List<CopyOperation> operations = Plan();
             ResourceCopy.ExecuteCopyOperations(operations);
 
             Assert.Equal(2, operations.Count);
@@ -28,6 +47,52 @@ namespace UnifiedTools.Tests
             Assert.Equal("new", File.ReadAllText(Path.Combine(target, "changed.hnx")));
             Assert.Equal("added", File.ReadAllText(Path.Combine(target, "added.hnx")));
             Assert.Equal("old", File.ReadAllText(Assert.Single(Directory.GetFiles(target, "changed.hnx.2*"))));
+        }
+
+        [Fact]
+        public void AFileThatSeveralSourcesHoldIsPlannedOnce()
+        {
+            TestFolders.Write(user, "MonitorLayoutFiles/a.monlt", "old");
+            TestFolders.Write(Source(ResourceCopy.ResourceSimDesignerKey), "Resources/Monitor layout files/a.monlt", "new");
+            string patientMonitor = Source(ResourceCopy.ResourcePMKey);
+            TestFolders.Write(patientMonitor, "Resources/Monitor layout files/a.monlt", "newer");
+            TestFolders.Write(patientMonitor, "Resources/Monitor layout files/resource.version.txt", "1.0");
+
+            Assert.Equal(CopyOperation.OperationResult.Conflict, Assert.Single(Plan()).Operation);
+        }
+
+        [Fact]
+        public void ATargetNamedInOtherCaseIsNotOverwrittenAsNew()
+        {
+            TestFolders.Write(user, "MonitorLayoutFiles/default.monlt", "old");
+            TestFolders.Write(Source(ResourceCopy.ResourceSimDesignerKey), "Resources/Monitor layout files/Default.monlt", "new");
+
+            // Windows plans a Conflict; Mono's file names keep their case, so the target is not found there.
+            Assert.DoesNotContain(Plan(), op => op.Operation == CopyOperation.OperationResult.New);
+        }
+
+        [Fact]
+        public void BackupsAreStampedOnA24HourClock()
+        {
+            // A zone where it is afternoon now, where a 12-hour stamp differs from a 24-hour one.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            int offset = (15 - DateTime.UtcNow.Hour + 36) % 24 - 12;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                string target = TestFolders.Write(user, "a.monlt", "old");
+                DateTime before = DateTime.Now.AddSeconds(-1);
+                ResourceCopy.ExecuteCopyOperations(new List<CopyOperation> { new CopyOperation(null, target, CopyOperation.OperationResult.Remove) });
+
+                string stamp = Path.GetFileName(Assert.Single(Directory.GetFiles(user, "a.monlt.2*"))).Substring("a.monlt.".Length);
+                Assert.InRange(DateTime.ParseExact(stamp, "yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture), before, DateTime.Now);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
     }
 }

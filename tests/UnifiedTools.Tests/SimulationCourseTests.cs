@@ -19,6 +19,18 @@ namespace UnifiedTools.Tests
         }
 
         [Fact]
+        public void GenerateLocalFilenameStripsALeadingSeparator()
+        {
+            SimulationCourseScenarioList list = new SimulationCourseScenarioList {
+                scenarios = new List<SimulationCourseScenario> { new SimulationCourseScenario { url = "/case.zip" }, new SimulationCourseScenario { url = @"\case2.zip" } } };
+
+            list.GenerateLocalFilename("local");
+
+            Assert.Equal(Path.Combine("local", "case.zip"), list.scenarios[0].localFilePath);
+            Assert.Equal(Path.Combine("local", "case2.zip"), list.scenarios[1].localFilePath);
+        }
+
+        [Fact]
         public void UserNamesDropThePrefix()
         {
             SimulationCourseUser user = new SimulationCourseUser { fullName = "school|Ann Lee" };
