@@ -47,5 +47,29 @@ namespace UnifiedTools.Tests
                 File.Delete(settings);
             }
         }
+
+        [Fact]
+        public void GetPathPicksTheNthEntryAndMakesItsFolderOnlyWhenAsked()
+        {
+            string first = TestFolders.New();
+            string second = TestFolders.New();
+            FileLocationManager manager = new FileLocationManager(new List<SettingsFileLocation> {
+                new SettingsFileLocation(FileLocationEnum.MediaFiles, first),
+                new SettingsFileLocation(FileLocationEnum.MediaFiles, second) });
+            string file = Path.Combine(second, "sub", "a.png");
+
+            Assert.Equal(first, manager.GetPath(FileLocationEnum.MediaFiles, null, null, -1, false));
+            Assert.Equal(file, manager.GetPath(FileLocationEnum.MediaFiles, "sub", "a.png", 1, false));
+            Assert.False(Directory.Exists(Path.GetDirectoryName(file)));
+            Assert.Equal(file, manager.GetPath(FileLocationEnum.MediaFiles, "sub", "a.png", 1, true));
+            Assert.True(Directory.Exists(Path.GetDirectoryName(file)));
+        }
+
+        [Fact]
+        public void BaseDefaultsToAFolderInDocuments()
+        {
+            Assert.Equal(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "Zalrevel Medical"),
+                new FileLocationManager(new List<SettingsFileLocation>()).GetPath(FileLocationEnum.Base, null, null, -1, false));
+        }
     }
 }

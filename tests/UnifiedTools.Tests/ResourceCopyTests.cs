@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
 using UnifiedTools_CS;
 using Xunit;
@@ -93,6 +94,74 @@ namespace UnifiedTools.Tests
                 Environment.SetEnvironmentVariable("TZ", zone);
                 TimeZoneInfo.ClearCachedData();
             }
+        }
+
+        [Theory]
+        [InlineData("2.0", 0)]
+        [InlineData("1.0", 1)]
+        [InlineData("unknown", 1)]
+        public void ATargetAsNewAsTheSourceIsSkipped(string targetVersion, int planned)
+        {
+            string source = Source(ResourceCopy.ResourceSimDesignerKey);
+            TestFolders.Write(source, "Resources/Handler files/resource.version.txt", "2.0");
+            TestFolders.Write(source, "Resources/Handler files/a.hnx", "a");
+            TestFolders.Write(user, "HandlerFiles/resource.version.txt", targetVersion);
+
+            Assert.Equal(planned, Plan().Count);
+        }
+
+        [Fact]
+        public void RemovalFileRemovesByNameAndMatchingMD5()
+        {
+            string source = Source(ResourceCopy.ResourceSimDesignerKey);
+            TestFolders.Write(source, "Resources/Handler files/resource.remove.txt",
+                "<RemovalData><Remove>" +
+                "<RemovalItem><NameSearch>any.hnx</NameSearch><MD5></MD5></RemovalItem>" +
+                "<RemovalItem><NameSearch>match.hnx</NameSearch><MD5>415290769594460e2e485922904f345d</MD5></RemovalItem>" +
+                "<RemovalItem><NameSearch>other.hnx</NameSearch><MD5>415290769594460e2e485922904f345d</MD5></RemovalItem>" +
+                "</Remove></RemovalData>");
+            string any = TestFolders.Write(user, "HandlerFiles/any.hnx", "x");
+            string match = TestFolders.Write(user, "HandlerFiles/match.hnx", "y");
+            TestFolders.Write(user, "HandlerFiles/other.hnx", "z");
+
+            List<CopyOperation> operations = Plan();
+
+            Assert.Equal(new[] { any, match }, operations.Select(op => op.Target).OrderBy(target => target));
+            Assert.All(operations, op => Assert.Equal(CopyOperation.OperationResult.Remove, op.Operation));
+        }
+
+        [Fact]
+        public void PatternsAndSubFoldersChooseWhatIsCopied()
+        {
+            string source = Source(ResourceCopy.ResourceIAKey);
+            foreach (string name in new[] { "hiddenprofiles.txt", "a.ricfg", "b.cfgtemplate", "c.monlt", "d.txt" })
+            {
+                TestFolders.Write(source, "ri/profiles/" + name, name);
+            }
+            TestFolders.Write(source, "ri/patients/sub/e.useraction", "e");
+
+            Assert.Equal(new[] {
+                    Path.Combine(user, "Patients", "sub", "e.useraction"),
+                    Path.Combine(user, "IAProfiles", "hiddenprofiles.txt"),
+                    Path.Combine(user, "IAProfiles", "a.ricfg"),
+                    Path.Combine(user, "IAProfiles", "b.cfgtemplate"),
+                    Path.Combine(user, "MonitorLayoutFiles", "c.monlt") },
+                Plan().Select(op => op.Target));
+        }
+
+        [Fact]
+        public void ExecuteCopyOperationsDeletesRemovedFilesAndMakesNewFolders()
+        {
+            string removed = TestFolders.Write(user, "removed.hnx", "removed");
+            string source = TestFolders.Write(user, "source.hnx", "source");
+            string added = Path.Combine(user, "new", "source.hnx");
+
+            ResourceCopy.ExecuteCopyOperations(new List<CopyOperation> {
+                new CopyOperation(null, removed, CopyOperation.OperationResult.Remove),
+                new CopyOperation(source, added, CopyOperation.OperationResult.New) });
+
+            Assert.False(File.Exists(removed));
+            Assert.Equal("source", File.ReadAllText(added));
         }
     }
 }

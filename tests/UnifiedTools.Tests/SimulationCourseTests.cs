@@ -39,5 +39,13 @@ namespace UnifiedTools.Tests
             Assert.Equal("Ann Lee", user.DisplayName);
             Assert.Equal("school|Ann Lee", user.fullName);
         }
+
+        [Fact]
+        public void EmptyRecordsGiveDefaults()
+        {
+            new SimulationCourseScenarioList().GenerateLocalFilename("local");
+
+            Assert.Equal("?", new SimulationCourseUser().DisplayName);
+        }
     }
 }
