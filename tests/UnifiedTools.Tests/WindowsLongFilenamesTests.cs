@@ -7,9 +7,9 @@ namespace UnifiedTools.Tests
     public class WindowsLongFilenamesTests
     {
         [Fact]
-        public void GetWin32LongPathPrefixesADrivePath()
+        public void GetWin32LongPathPrefixesADrivePathAndDropsTrailingDots()
         {
-            Assert.Equal(@"\\?\C:\data\file.txt", WindowsLongFilenames.GetWin32LongPath(@"C:\data\file.txt"));
+            Assert.Equal(@"\\?\C:\data\name", WindowsLongFilenames.GetWin32LongPath(@"C:\data\name.."));
         }
 
         [Fact]
@@ -28,8 +28,7 @@ namespace UnifiedTools.Tests
         [Theory]
         [InlineData(@"\\?\C:\data", @"\\?\C:\data")]
         [InlineData(@"\\server\share\file.txt", @"\\?\UNC\server\share\file.txt")]
-        [InlineData(@"C:\data\name..", @"\\?\C:\data\name")]
-        public void GetWin32LongPathHandlesPrefixedUncAndDottedPaths(string path, string expected)
+        public void GetWin32LongPathHandlesPrefixedAndUncPaths(string path, string expected)
         {
             Assert.Equal(expected, WindowsLongFilenames.GetWin32LongPath(path));
         }
