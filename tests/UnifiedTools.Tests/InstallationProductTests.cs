@@ -8,12 +8,16 @@ namespace UnifiedTools.Tests
     {
         private const string Key = @"Software\Zalrevel Medical\Tests\Product";
 
+        private static UpdaterBasedInstallationProductInfo Product(string mainRegPath, string pathRegPath, string versionRegPath, string versionRegValue)
+        {
+            return new UpdaterBasedInstallationProductInfo("Product", mainRegPath, versionRegPath, versionRegValue, pathRegPath, "InstallDir");
+        }
+
         private static UpdaterBasedInstallationProductInfo Installed(string installPath, string version)
         {
             TestFolders.SetMachineValue(Key, "InstallDir", installPath);
             TestFolders.SetMachineValue(Key, "DisplayVersion", version);
-            return new UpdaterBasedInstallationProductInfo("Product", Key,
-                @"HKEY_LOCAL_MACHINE\" + Key, "DisplayVersion", @"HKEY_LOCAL_MACHINE\" + Key, "InstallDir");
+            return Product(Key, @"HKEY_LOCAL_MACHINE\" + Key, @"HKEY_LOCAL_MACHINE\" + Key, "DisplayVersion");
         }
 
         [Fact]
@@ -53,11 +57,6 @@ namespace UnifiedTools.Tests
             product.InitializeAutoUpdate();
 
             Assert.StartsWith("http://h/v.txt?x=1&rnd=", product.GetUpdateVersionURL(false, AutoUpdateURLHelper.AutoUpdateLocationEnum.Release));
-        }
-
-        private static UpdaterBasedInstallationProductInfo Product(string mainRegPath, string pathRegPath, string versionRegPath, string versionRegValue)
-        {
-            return new UpdaterBasedInstallationProductInfo("Product", mainRegPath, versionRegPath, versionRegValue, pathRegPath, "InstallDir");
         }
 
         [Fact]
