@@ -182,7 +182,9 @@ namespace UnifiedTools_CS
 
             GetRemovalData(from, ref allRemovals);
 
-            string toVersionFile = Path.Combine(to, ResourceVersionFileName);
+            // Each source folder name has its own version file in the target, so entries that share
+            // a target with other content do not skip each other.
+            string toVersionFile = Path.Combine(to, Path.GetFileName(from) + "." + ResourceVersionFileName);
             if (File.Exists(toVersionFile))
             {
                 Version toVersion;
@@ -196,6 +198,8 @@ namespace UnifiedTools_CS
                 return;
             }
 
+            List<CopyOperation> operationsBefore = copyOperations.ToList();
+
             if (filePattern != null)
             {
                 foreach (string pattern in filePattern)
@@ -208,8 +212,12 @@ namespace UnifiedTools_CS
                 CopyResourceDir(from, to, null, allRemovals, ref copyOperations);
             }
 
-            // The version file is written now, before the operations run, so a later run treats
-            // this folder as up to date even if copying fails.
+            // The version file is written only when nothing is left to do here, so a folder whose
+            // operations failed or never ran is planned again by a later run.
+            if (!copyOperations.SequenceEqual(operationsBefore))
+            {
+                return;
+            }
             if (File.Exists(toVersionFile))
             {
                 // Clears Hidden and any read-only flag so that Delete does not fail.

@@ -105,9 +105,44 @@ namespace UnifiedTools.Tests
             string source = Source(ResourceCopy.ResourceSimDesignerKey);
             TestFolders.Write(source, "Resources/Handler files/resource.version.txt", "2.0");
             TestFolders.Write(source, "Resources/Handler files/a.hnx", "a");
-            TestFolders.Write(user, "HandlerFiles/resource.version.txt", targetVersion);
+            TestFolders.Write(user, "HandlerFiles/Handler files.resource.version.txt", targetVersion);
 
             Assert.Equal(planned, Plan().Count);
+        }
+
+        [Fact]
+        public void AFolderIsPlannedAgainUntilItsOperationsHaveRun()
+        {
+            string source = Source(ResourceCopy.ResourceSimDesignerKey);
+            TestFolders.Write(source, "Resources/Handler files/resource.version.txt", "2.0");
+            TestFolders.Write(source, "Resources/Handler files/a.hnx", "a");
+
+            Plan();
+            List<CopyOperation> operations = Plan();
+            ResourceCopy.ExecuteCopyOperations(operations);
+
+            Assert.Single(operations);
+            Assert.Empty(Plan());
+            File.Delete(Path.Combine(user, "HandlerFiles", "a.hnx"));
+            Assert.Empty(Plan());
+        }
+
+        [Fact]
+        public void SourcesSharingATargetKeepTheirOwnVersions()
+        {
+            string designer = Source(ResourceCopy.ResourceSimDesignerKey);
+            TestFolders.Write(designer, "Resources/Monitor layout files/resource.version.txt", "2.0");
+            TestFolders.Write(designer, "Resources/Monitor layout files/a.monlt", "a");
+            string instructor = Source(ResourceCopy.ResourceIAKey);
+            TestFolders.Write(instructor, "ri/profiles/resource.version.txt", "1.0");
+            TestFolders.Write(instructor, "ri/profiles/b.monlt", "b");
+
+            ResourceCopy.ExecuteCopyOperations(Plan());
+            Plan();
+            TestFolders.Write(instructor, "ri/profiles/resource.version.txt", "1.1");
+            TestFolders.Write(instructor, "ri/profiles/c.monlt", "c");
+
+            Assert.Equal(Path.Combine(user, "MonitorLayoutFiles", "c.monlt"), Assert.Single(Plan()).Target);
         }
 
         [Fact]
