@@ -43,9 +43,10 @@ namespace UnifiedTools_CS
             public uint dwReserved0;
             public uint dwReserved1;
             /// <summary>
-            /// The 250 size here must match MAX_PATH below, or the struct layout changes.
+            /// Win32's own MAX_PATH of 260, not the lower switch-over limit below, or the struct
+            /// layout changes.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 250)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string cFileName;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
             public string cAlternate;
@@ -142,11 +143,15 @@ namespace UnifiedTools_CS
             {
                 return path;
             }
-            // Treats any leading backslash as a UNC path and drops the first two characters, so
-            // \\server\share becomes \\?\UNC\server\share.
-            if (path.StartsWith(@"\"))
+            // A leading double backslash is a UNC path, so \\server\share becomes
+            // \\?\UNC\server\share; a single one is rooted on the current directory's drive.
+            if (path.StartsWith(@"\\"))
             {
                 path = @"\\?\UNC\" + path.Substring(2);
+            }
+            else if (path.StartsWith(@"\"))
+            {
+                return GetWin32LongPath(Combine(Path.GetPathRoot(Environment.CurrentDirectory), path));
             }
             else if (path.Contains(":"))
             {
@@ -267,12 +272,9 @@ namespace UnifiedTools_CS
         /// <returns>Does the file exists.</returns>
         private static bool LongExists(string path)
         {
-            // A long-path entry counts only if it is a directory or has the archive bit set. An
-            // existing file without the archive bit reports false.
+            // Any directory or file counts, whatever its other attributes.
             int result = GetFileAttributesW(path);
-            return result != INVALID_FILE_ATTRIBUTES
-                && ((result & FILE_ATTRIBUTE_DIRECTORY) == FILE_ATTRIBUTE_DIRECTORY
-                    || (result & FILE_ATTRIBUTE_ARCHIVE) == FILE_ATTRIBUTE_ARCHIVE);
+            return result != INVALID_FILE_ATTRIBUTES;
         }
     }
 }
