@@ -106,9 +106,9 @@ namespace UnifiedTools {
 						// The search always runs under the local machine hive; a leading
 						// "HKEY_LOCAL_MACHINE\" is stripped above because OpenSubKey expects a
 						// path relative to the hive.
-						var rGroupKey = RegistryAccessor.LocalMachine.OpenSubKey(subRegPath, false);
+						using (var rGroupKey = RegistryAccessor.LocalMachine.OpenSubKey(subRegPath, false))
 						foreach (var sKeyName in rGroupKey.GetSubKeyNames()) {
-							var subKey = rGroupKey.OpenSubKey(sKeyName, false);
+							using (var subKey = rGroupKey.OpenSubKey(sKeyName, false))
 							try {
 								//Get the DisplayName from subKey
 								var displayName = subKey.GetValue(registryName, null);
@@ -295,6 +295,7 @@ namespace UnifiedTools {
 					}
 					catch (Exception) {
 					}
+					rGroupKey.Close();
 				}
 
 				// Fallback to the uninstall-style DisplayVersion value; a missing key or value
@@ -319,6 +320,7 @@ namespace UnifiedTools {
 					}
 					catch (Exception) {
 					}
+					rGroupKey?.Close();
 
 				}
 
