@@ -43,8 +43,8 @@ namespace UnifiedTools_CS
             public uint dwReserved0;
             public uint dwReserved1;
             /// <summary>
-            /// Win32's own MAX_PATH of 260, not the lower switch-over limit below, or the struct
-            /// layout changes.
+            /// Sized by Win32's MAX_PATH of 260, not by the lower switch-over limit below, or the
+            /// struct layout changes.
             /// </summary>
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string cFileName;
