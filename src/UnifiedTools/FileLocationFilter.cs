@@ -180,13 +180,12 @@ namespace UnifiedTools
         /// Same as the location overload, but translation keys still use the "FileLocationEnum"
         /// prefix with the suffix member's name.
         /// </summary>
-        public static string GetFilter(bool firstSuffixOnly, params FileSuffixEnum[] locations)
+        public static string GetFilter(bool firstSuffixOnly, params FileSuffixEnum[] suffixes)
         {
             List<String> args = new List<string>();
-            foreach (FileSuffixEnum loc in locations)
+            foreach (FileSuffixEnum suffix in suffixes)
             {
-                args.Add(TranslatePresentationEnum("FileLocationEnum", loc.ToString()));
-                FileSuffixEnum suffix = loc;
+                args.Add(TranslatePresentationEnum("FileLocationEnum", suffix.ToString()));
                 args.Add(firstSuffixOnly ? GetDefaultSuffix(suffix, false) : GetSuffices(suffix));
             }
             return GetFilterFromRaw(args.ToArray());
