@@ -48,7 +48,7 @@ namespace UnifiedTools_CS
             /// </summary>
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
             public string cFileName;
-            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = MAX_ALTERNATE)]
             public string cAlternate;
         }
 
