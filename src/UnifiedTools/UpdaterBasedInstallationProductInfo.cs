@@ -96,7 +96,7 @@ namespace UnifiedTools {
 						var registryName = registryAndKeys.Substring(0, registryAndKeys.IndexOf(":")); //Something like DisplayName
 						registryAndKeys = registryAndKeys.Substring(registryName.Length + 1);
 						var registryValue = registryAndKeys.Substring(0, registryAndKeys.IndexOf('#'));
-																										//SubRegPath is the last bit
+						//SubRegPath is the last bit
 						registryAndKeys = registryAndKeys.Substring(registryValue.Length + 1);
 						var subRegPath = registryAndKeys;
 						//subRegPath starts with all the base schtuff
@@ -290,8 +290,8 @@ namespace UnifiedTools {
 						if (checkingVersion.Contains("_")) {
 							checkingVersion = checkingVersion.Substring(0, checkingVersion.IndexOf("_"));
 						}
-						var versionItemCompletlyStart = checkingVersion.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9'});
-						currentVersion = new System.Version(checkingVersion.Substring(versionItemCompletlyStart));
+						var firstDigit = checkingVersion.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9'});
+						currentVersion = new System.Version(checkingVersion.Substring(firstDigit));
 					}
 					catch (Exception) {
 					}
@@ -311,8 +311,8 @@ namespace UnifiedTools {
 						if (checkingVersion.Contains("_")) {
 							checkingVersion = checkingVersion.Substring(0, checkingVersion.IndexOf("_"));
 						}
-						var versionItemCompletlyStart = checkingVersion.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9'});
-						currentVersion = new System.Version(checkingVersion.Substring(versionItemCompletlyStart));
+						var firstDigit = checkingVersion.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9'});
+						currentVersion = new System.Version(checkingVersion.Substring(firstDigit));
 						// Finding a parseable DisplayVersion marks the product installed even if
 						// the constructor did not.
 						Installed = true;
