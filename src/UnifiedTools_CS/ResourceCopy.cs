@@ -246,11 +246,10 @@ namespace UnifiedTools_CS
         private static void AddFilesToRemove(string folder, List<RemovalData.RemovalItem> allRemovals, ref List<CopyOperation> copyOperations)
         {
             var files = Directory.EnumerateFiles(folder); 
-            foreach (string file in files)
+            foreach (string target in files)
             {
                 try
                 {
-                    string target = file;
                     foreach (RemovalData.RemovalItem removal in allRemovals)
                     {
                         if (target.EndsWith(removal.NameSearch, StringComparison.InvariantCultureIgnoreCase))
@@ -396,7 +395,7 @@ namespace UnifiedTools_CS
                     sb.Append(hashBytes[i].ToString("X2"));
                 }
 
-                hash = sb.ToString().Replace("-", "").ToLowerInvariant();
+                hash = sb.ToString().ToLowerInvariant();
             }
 
             return hash;
